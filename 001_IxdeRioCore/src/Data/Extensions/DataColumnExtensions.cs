@@ -1,0 +1,19 @@
+using System.Data;
+using IxdeRio.Core.Data.Extensions;
+
+namespace IxdeRio.Core.Data.Extensions
+{
+    public static class DataColumnExtensions
+    {
+        public static DbParameterInfo CreateParameterInfo(this DataColumn column)
+        {
+            DbParameterInfo param = new DbParameterInfo()
+                                        {
+                                            Name = column.ColumnName,
+                                            Type = column.DataType.ToDbType()
+                                        };
+
+            return param;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace IxdeRio.Core.Data
+{
+    public enum QueryBooleanOperator
+    {
+        And = 0,
+
+        Or = 1
+    }
+}

@@ -1,0 +1,9 @@
+namespace IxdeRio.Core.Mvc3.Controllers
+{
+    public enum LineDirection
+    {
+        Horizontal,
+
+        Vertical
+    }
+}

@@ -1,0 +1,9 @@
+namespace IxdeRio.Core.Text
+{
+    public enum CtrlGapSearchDirection
+    {
+        Left,
+
+        Right
+    }
+}

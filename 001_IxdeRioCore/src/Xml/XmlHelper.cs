@@ -221,7 +221,7 @@ namespace IxdeRio.Core.Xml
 		{
 			try
 			{
-				FileIOPermission permission = new FileIOPermission(permissionAccess, AccessControlActions.View, path);
+				FileIOPermission permission = new FileIOPermission(permissionAccess, path);
 				permission.Demand();
 
 				return true;

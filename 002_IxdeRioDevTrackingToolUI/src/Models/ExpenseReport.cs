@@ -82,6 +82,7 @@ namespace IxdeRio.DevTrackingTool.UI.Models
         {
             //Update total expense amount.
             UpdateTotalExpense();
+            OnWorksheetItemChanged();
         }
         /// <summary>
         /// Sets the owner worksheet.

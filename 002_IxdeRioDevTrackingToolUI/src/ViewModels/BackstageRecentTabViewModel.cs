@@ -5,7 +5,6 @@ using System.Windows.Input;
 using IxdeRio.DevTrackingTool.UI.Events;
 using IxdeRio.DevTrackingTool.UI.Models;
 using IxdeRio.DevTrackingTool.UI.Models.Cache;
-using IxdeRio.DevTrackingTool.UI.Services;
 using IxdeRio.Wpf.Common.Commands;
 using IxdeRio.Wpf.Common.Mvvm.ViewModel;
 using IxdeRio.Core.Caching;
@@ -113,7 +112,8 @@ namespace IxdeRio.DevTrackingTool.UI.ViewModels
         private void LoadRecentWorksheets()
         {
             DevTrackingToolCache cache = AppCacheHelper.ReadCache<DevTrackingToolCache>();
-            RecentWorksheets = cache.RecentWorksheets;
+            RecentWorksheets = cache.RecentWorksheets == null ? null :
+                new ObservableCollection<RecentWorksheet>(cache.RecentWorksheets.OrderByDescending(w => w.IsPinned));
         }
         /// <summary>
         /// Publishes a request to open a worksheet from recent collection.
@@ -130,7 +130,10 @@ namespace IxdeRio.DevTrackingTool.UI.ViewModels
         /// <param name="recentWorksheet">recent worksheet object instance.</param>
         private void QueryPinRecent(RecentWorksheet recentWorksheet)
         {
-
+            AppCacheHelper.DeleteEntry<RecentWorksheet, DevTrackingToolCache>(DevTrackingToolCache.RecentWorksheetsPropertyName, recentWorksheet);
+            recentWorksheet.IsPinned = !recentWorksheet.IsPinned;
+            AppCacheHelper.AddEntry<RecentWorksheet, DevTrackingToolCache>(DevTrackingToolCache.RecentWorksheetsPropertyName, recentWorksheet);
+            RefreshData();
         }
         /// <summary>
         /// Publishes a request to open worksheets from a recent location.

@@ -48,7 +48,7 @@ namespace IxdeRio.DevTrackingTool.UI.ViewModels
             {
                 if (deleteSelectedCustomerCommand == null)
                 {
-                    deleteSelectedCustomerCommand = new DelegateCommand(DeleteSelectedCustomer, CanDeleteSelectedCustomer);
+                    deleteSelectedCustomerCommand = new DelegateCommand<object>(DeleteSelectedCustomer, CanDeleteSelectedCustomer);
                 }
                 return deleteSelectedCustomerCommand;
             }
@@ -81,12 +81,17 @@ namespace IxdeRio.DevTrackingTool.UI.ViewModels
         {
             return ownerWorksheetViewModel.Worksheet.Customers != null;
         }
-        private void DeleteSelectedCustomer()
+        private void DeleteSelectedCustomer(object selectedItem)
         {
+            int selectedIndex = OwnerWorksheetViewModel.Worksheet.Customers.IndexOf(selectedItem as Customer);
+            if (selectedIndex != -1)
+            {
+                OwnerWorksheetViewModel.Worksheet.Customers.RemoveAt(selectedIndex);
+            }
         }
-        private bool CanDeleteSelectedCustomer()
+        private bool CanDeleteSelectedCustomer(object selectedItem)
         {
-            return false;
+            return selectedItem != null;
         }
     }
 

@@ -1,0 +1,33 @@
+using System;
+using System.ComponentModel;
+using System.Xml.Serialization;
+
+namespace IxdeRio.DevTrackingTool.UI.Models.Cache
+{
+    /// <summary>
+    /// Represents a recently saved or opened worksheet, cached as the attributes of one element.
+    /// </summary>
+    [Serializable]
+    public class RecentWorksheet
+    {
+        public RecentWorksheet()
+        {
+        }
+
+        public RecentWorksheet(string fullPath)
+        {
+            FullPath = fullPath;
+        }
+
+        [XmlAttribute]
+        public string FullPath { get; set; }
+
+        /// <summary>
+        /// Gets or sets whether the worksheet is pinned; left out of the cache while false,
+        /// so that an entry for the same path matches it either way.
+        /// </summary>
+        [XmlAttribute]
+        [DefaultValue(false)]
+        public bool IsPinned { get; set; }
+    }
+}

@@ -6,6 +6,9 @@ using IxdeRio.DevTrackingTool.UI.Models;
 using IxdeRio.DevTrackingTool.UI.ViewModels;
 using Xunit;
 
+// The program has one open worksheet at a time, which its items' changes mark dirty: the tests run one by one.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace IxdeRio.DevTrackingTool.UI.Tests
 {
     public class WorksheetTests

@@ -11,6 +11,7 @@ namespace IxdeRio.Core.SocialNetworking.Twitter
     public class TimelineHelper
     {
         public const string UserTimelineUrlToFormat = "https://api.twitter.com/1/statuses/user_timeline.xml?screen_name={0}&include_rts=true&page={1}&count={2}";
+        public const string UserTimelineUrlSettingKey = "TwitterUserTimelineUrlToFormat";
 
         /// <summary>
         /// Gets the user timeline.
@@ -22,7 +23,7 @@ namespace IxdeRio.Core.SocialNetworking.Twitter
         {
             var result = new List<UserStatus>();
 
-            var response = HttpHelper.Get(String.Format(UserTimelineUrlToFormat, userName, page, count));
+            var response = HttpHelper.Get(String.Format(System.Configuration.ConfigurationManager.AppSettings[UserTimelineUrlSettingKey] ?? UserTimelineUrlToFormat, userName, page, count));
 
             XDocument document = XDocument.Parse(response);
 

@@ -6,12 +6,15 @@ cd "$(dirname "$0")/.."
 dotnet build IxdeRio.sln -c Debug -nologo -v q || exit 1
 packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
 runner="$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
-# The stand-ins the tests use, on this machine, at the ports of the tests' settings.
-twitter_port=$(grep -o '127.0.0.1:[0-9]*' tests/IxdeRio.Core.Tests/App.config | head -1 | cut -d: -f2)
-dotnet stubs/Twitter/bin/Debug/net10.0/TwitterStub.dll "$twitter_port" > /tmp/ixderio-twitter.log 2>&1 &
-stubs=$!
+# The stand-ins and the example site that the tests use, on this machine, at the ports of the tests' settings.
+port() { grep "key=\"$1\"" tests/IxdeRio.Core.Tests/App.config | grep -oE '127\.0\.0\.1[:,][0-9]+' | grep -oE '[0-9]+$'; }
+bash 001_IxdeRioCore/example/setup.sh || exit 1
+dotnet stubs/Twitter/bin/Debug/net10.0/TwitterStub.dll "$(port TwitterUserTimelineUrlToFormat)" > /tmp/ixderio-twitter.log 2>&1 &
+stubs="$!"
+mono stubs/AspNetHost/bin/Debug/net48/AspNetHost.exe "$(port ExampleSiteUrl)" 001_IxdeRioCore/example > /tmp/ixderio-site.log 2>&1 &
+stubs="$stubs $!"
 trap 'kill $stubs 2>/dev/null' EXIT
-sleep 1
+sleep 3
 
 passed=0; failed=0; status=0
 for dll in tests/*/bin/Debug/net48/*.Tests.dll; do

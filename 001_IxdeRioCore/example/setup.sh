@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Sets up the example site: IxdeRio.Core.dll (and Unity) into bin/, a TrueType font from Debian's fonts-dejavu-core into Content/fonts/.
-# Then serve it with:  xsp4 --address 127.0.0.1 --port 8090 --root 001_IxdeRioCore/example --nonstop
+# Then serve it (from the repository's root, after dotnet build IxdeRio.sln) with the xsp4 stand-in:
+#   mono stubs/AspNetHost/bin/Debug/net48/AspNetHost.exe 8090 001_IxdeRioCore/example
 set -eu
 here=$(cd "$(dirname "$0")" && pwd)
 dotnet build "$here/../IxdeRio.Core.csproj" -nologo -v q >/dev/null

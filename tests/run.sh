@@ -11,6 +11,8 @@ port() { grep "key=\"$1\"" tests/IxdeRio.Core.Tests/App.config | grep -oE '127\.
 bash 001_IxdeRioCore/example/setup.sh || exit 1
 dotnet stubs/Twitter/bin/Debug/net10.0/TwitterStub.dll "$(port TwitterUserTimelineUrlToFormat)" > /tmp/ixderio-twitter.log 2>&1 &
 stubs="$!"
+dotnet stubs/SqlServer/bin/Debug/net10.0/SqlServerStub.dll "$(port SqlServerConnectionString)" > /tmp/ixderio-sqlserver.log 2>&1 &
+stubs="$stubs $!"
 mono stubs/AspNetHost/bin/Debug/net48/AspNetHost.exe "$(port ExampleSiteUrl)" 001_IxdeRioCore/example > /tmp/ixderio-site.log 2>&1 &
 stubs="$stubs $!"
 trap 'kill $stubs 2>/dev/null' EXIT

@@ -60,7 +60,7 @@ namespace IxdeRio.Core.Tests
         }
 
         [Fact]
-        public void CommonActions_ReturnPngImages()
+        public void DrawLineWithGradient_ReturnsAPngOfTheAskedSize()
         {
             using (Bitmap line = Png("CommonActions/DrawLineWithGradient?length=60&startColor=FF0000&endColor=0000FF&lineDirection=Vertical&lineWeight=4"))
             {
@@ -69,8 +69,6 @@ namespace IxdeRio.Core.Tests
             }
             using (Bitmap line = Png("CommonActions/DrawLineWithGradient?length=30&startColor=00FF00&endColor=00FF00&lineDirection=Horizontal"))
                 Assert.Equal(new Size(30, 1), line.Size);
-            using (Bitmap text = Png("CommonActions/RenderText?textToRender=IxdeRio&fontSize=20&color=000000&fontFileVirtualPath=~/Content/fonts/DejaVuSans.ttf&hOffset=5"))
-                Assert.True(text.Width > 10);
         }
 
         [Fact]

@@ -10,6 +10,7 @@ namespace IxdeRio.Core.Data
         #region Variables
 
         private SqlConnection connection;
+        private string connectionString;
 
         #endregion Variables
 
@@ -17,8 +18,8 @@ namespace IxdeRio.Core.Data
 
         public string ConnectionString
         {
-            get { throw new NotImplementedException(); }
-            set { throw new NotImplementedException(); }
+            get { return connectionString; }
+            set { connectionString = value; }
         }
 
         public IDbConnection Connection
@@ -30,7 +31,7 @@ namespace IxdeRio.Core.Data
                     connection = new SqlConnection();
                 }
 
-                if (!String.IsNullOrEmpty(ConnectionString))
+                if (!String.IsNullOrEmpty(ConnectionString) && connection.State != ConnectionState.Open)
                 {
                     connection.ConnectionString = ConnectionString;
                     connection.Open();
@@ -47,17 +48,58 @@ namespace IxdeRio.Core.Data
 
         public int ExecuteNonQuery(string query, CommandType commandType, bool keepConnectionAlive = false, params IDbDataParameter[] parameters)
         {
-            throw new NotImplementedException();
+            using (IDbCommand command = CreateCommand(query, commandType, parameters))
+            {
+                try
+                {
+                    return command.ExecuteNonQuery();
+                }
+                finally
+                {
+                    if (!keepConnectionAlive) connection.Close();
+                }
+            }
         }
 
         public T ExecuteScalar<T>(string query, CommandType commandType, bool keepConnectionAlive = false, params IDbDataParameter[] parameters)
         {
-            throw new NotImplementedException();
+            using (IDbCommand command = CreateCommand(query, commandType, parameters))
+            {
+                try
+                {
+                    object value = command.ExecuteScalar();
+
+                    if (value == null || value == DBNull.Value) return default(T);
+
+                    return (T)Convert.ChangeType(value, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T));
+                }
+                finally
+                {
+                    if (!keepConnectionAlive) connection.Close();
+                }
+            }
         }
 
         public IDataReader GetDataReader(string query, CommandType commandType, bool keepConnectionAlive = false, params IDbDataParameter[] parameters)
         {
-            throw new NotImplementedException();
+            // Without keepConnectionAlive the connection closes when the reader is closed.
+            IDbCommand command = CreateCommand(query, commandType, parameters);
+
+            return command.ExecuteReader(keepConnectionAlive ? CommandBehavior.Default : CommandBehavior.CloseConnection);
+        }
+
+        private IDbCommand CreateCommand(string query, CommandType commandType, IDbDataParameter[] parameters)
+        {
+            IDbCommand command = Connection.CreateCommand();
+            command.CommandText = query;
+            command.CommandType = commandType;
+
+            foreach (IDbDataParameter parameter in parameters ?? new IDbDataParameter[0])
+            {
+                command.Parameters.Add(parameter);
+            }
+
+            return command;
         }
 
         #endregion Methods

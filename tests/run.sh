@@ -16,7 +16,9 @@ stubs="$stubs $!"
 mono stubs/AspNetHost/bin/Debug/net48/AspNetHost.exe "$(port ExampleSiteUrl)" 001_IxdeRioCore/example > /tmp/ixderio-site.log 2>&1 &
 stubs="$stubs $!"
 trap 'kill $stubs 2>/dev/null' EXIT
-sleep 3
+for key in TwitterUserTimelineUrlToFormat SqlServerConnectionString ExampleSiteUrl; do
+  for _ in $(seq 60); do (echo > "/dev/tcp/127.0.0.1/$(port $key)") 2>/dev/null && break; sleep 0.5; done
+done
 
 passed=0; failed=0; status=0
 for dll in tests/*/bin/Debug/net48/*.Tests.dll; do

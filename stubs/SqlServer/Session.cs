@@ -1,5 +1,4 @@
 // Part of the SQL Server stand-in: one client connection, from PRELOGIN to its requests.
-using System.Text;
 using Microsoft.Data.Sqlite;
 
 namespace SqlServerStub;

@@ -78,16 +78,20 @@ namespace IxdeRio.Core.Tests
             Assert.Equal("7", element.Attribute("Size").Value);
             Assert.True(XmlHelper.AreXElementsEqual(element, XmlHelper.GetXElementFromEntity(new CacheEntry { Name = "x", Size = 7 })));
             Assert.False(XmlHelper.AreXElementsEqual(element, XmlHelper.GetXElementFromEntity(new CacheEntry { Name = "x", Size = 8 })));
+            Assert.False(XmlHelper.AreXElementsEqual(element, XmlHelper.GetXElementFromEntity(new CacheEntry { Size = 7 })));
+            Assert.Equal("7", XmlHelper.GetXElementFromEntity(cache).Element("Entries").Element("CacheEntry").Attribute("Size").Value);
         }
 
         [Fact]
         public void Rtf_ConvertsFormattedTextAndRejectsPlainText()
         {
-            string rtf = @"{\rtf1\ansi{\fonttbl{\f0 Arial;}}{\colortbl;\red0\green0\blue0;}\viewkind4 \b Bold \b0 and \i italic \i0 and \u under \u0 \'21\'3f\par }";
+            string rtf = @"{\rtf1\ansi{\fonttbl{\f0 Arial;}}{\colortbl;\red0\green0\blue0;}\viewkind4 \b Bold \b0 and \i italic \i0 and \ul under \ul0 \'21\'3f\par }";
             string plain;
             Assert.True(RtfHelper.IsRtf(rtf));
             Assert.True(RtfHelper.ConvertToPlainText(rtf, out plain));
             Assert.Equal("Bold and italic and under !?", plain);
+            Assert.True(RtfHelper.ConvertToPlainText(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\b Bold \b0 text\par }", out plain));
+            Assert.Equal("Bold text", plain);
 
             Assert.False(RtfHelper.IsRtf("just text"));
             Assert.False(RtfHelper.ConvertToPlainText("just text", out plain));

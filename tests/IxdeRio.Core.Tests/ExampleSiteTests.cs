@@ -3,7 +3,9 @@ using System.Configuration;
 using System.Drawing;
 using System.IO;
 using System.Net;
+using System.Security.Principal;
 using System.Text;
+using IxdeRio.Core.Mvc3.Entities;
 using Xunit;
 
 namespace IxdeRio.Core.Tests
@@ -86,8 +88,11 @@ namespace IxdeRio.Core.Tests
             Assert.Equal("UserId=1; UserName=demo; IsAuthenticationNeeded=False; Principal=demo", Text(Send("Account/Status", cookies)));
             Assert.Equal("UserId=; UserName=; IsAuthenticationNeeded=True; Principal=", Text(Send("Account/Status")));
 
-            Assert.Equal("UserId=1; UserName=; IsAuthenticationNeeded=True; Principal=demo", Text(Send("Account/LogOut", cookies)));
-            Assert.Equal("UserId=1; UserName=; IsAuthenticationNeeded=True; Principal=", Text(Send("Account/Status", cookies)));
+            Assert.Equal("UserId=; UserName=; IsAuthenticationNeeded=True; Principal=demo", Text(Send("Account/LogOut", cookies)));
+            Assert.Equal("UserId=; UserName=; IsAuthenticationNeeded=True; Principal=", Text(Send("Account/Status", cookies)));
+
+            // The site's principal holds no roles.
+            Assert.False(new SitePrincipal(new GenericIdentity("demo")).IsInRole("admin"));
         }
     }
 }

@@ -7,6 +7,7 @@ using IxdeRio.Core.Data;
 using IxdeRio.Core.Data.ADO;
 using IxdeRio.Core.Data.Abstraction;
 using IxdeRio.Core.Data.Abstraction.Reflection.Attributes;
+using IxdeRio.Core.Data.Extensions;
 using Xunit;
 
 namespace IxdeRio.Core.Tests
@@ -28,6 +29,21 @@ namespace IxdeRio.Core.Tests
     {
         [DbEntityField("City")] public string City { get; set; }
         [DbEntityField("Zip")] public string Zip { get; set; }
+    }
+
+    [DbEntity("Visits")]
+    public class Visit
+    {
+        [DbEntityField("Id")] public int Id { get; set; }
+        [DbEntityField("Minutes")] public int? Minutes { get; set; }
+        [DbEntityFieldsContainer] public Room Room { get; set; }
+    }
+
+    public class Room
+    {
+        [DbEntityField("RoomName")] public string Name { get; set; }
+        // Another database entity: its fields are not the visit's.
+        [DbEntityFieldsContainer] public Person Host { get; set; }
     }
 
     public class NotAnEntity
@@ -101,6 +117,35 @@ namespace IxdeRio.Core.Tests
 
             Assert.Throws<Exception>(() => engine.InsertEntities(new List<NotAnEntity> { new NotAnEntity() }));
             Assert.Throws<Exception>(() => engine.GetEntities<NotAnEntity>("GetPeopleByCity"));
+        }
+
+        [Fact]
+        public void DbEngine_InsertsNullableAndContainedFieldsByStatementOrProcedure()
+        {
+            var helper = new SqlDbHelper { ConnectionString = ConnectionString };
+            helper.ExecuteNonQuery("CREATE TABLE IF NOT EXISTS Visits (Id int, Minutes int, RoomName nvarchar(50))", CommandType.Text);
+            helper.ExecuteNonQuery("DELETE FROM Visits", CommandType.Text);
+            helper.ExecuteNonQuery("CREATE PROCEDURE AddVisit @Id int, @Minutes int, @RoomName nvarchar(50) AS INSERT INTO Visits VALUES (@Id, @Minutes, @RoomName)", CommandType.Text);
+            helper.ExecuteNonQuery("CREATE PROCEDURE GetVisits AS SELECT * FROM Visits ORDER BY Id", CommandType.Text);
+            var engine = new DbEngine(ConnectionString);
+
+            Assert.True(engine.InsertEntities(new List<Visit>
+            {
+                new Visit { Id = 1, Minutes = 30, Room = new Room { Name = "Blue", Host = new Person { Id = 9 } } },
+                new Visit { Id = 2, Room = new Room { Name = "Red" } }
+            }));
+            DbParameterInfo[] parameters =
+            {
+                new DbParameterInfo { Name = "Id", Type = DbType.Int32 },
+                new DbParameterInfo { Name = "Minutes", Type = DbType.Int32 },
+                new DbParameterInfo { Name = "RoomName", Type = DbType.String }
+            };
+            Assert.True(engine.InsertEntities(new List<Visit> { new Visit { Id = 3, Minutes = 5, Room = new Room { Name = "Green" } } }, "AddVisit", parameters));
+
+            Assert.Equal(new[] { "1:30:Blue", "2::Red", "3:5:Green" },
+                engine.GetEntities<Visit>("GetVisits").Select(v => v.Id + ":" + v.Minutes + ":" + v.Room.Name));
+            Assert.Equal(new[] { DbType.Byte, DbType.Decimal, DbType.Double, DbType.Guid },
+                new[] { typeof(byte), typeof(decimal), typeof(double), typeof(Guid) }.Select(t => new DataColumn("C", t).CreateParameterInfo().Type).ToArray());
         }
 
         [Fact]

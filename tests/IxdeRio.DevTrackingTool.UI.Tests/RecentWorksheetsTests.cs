@@ -31,9 +31,9 @@ namespace IxdeRio.DevTrackingTool.UI.Tests
 
                 // Saving a pinned worksheet again neither duplicates nor unpins it.
                 AppCacheHelper.AddEntry<RecentWorksheet, DevTrackingToolCache>("RecentWorksheets", new RecentWorksheet(c));
-                var cache = AppCacheHelper.ReadCache<DevTrackingToolCache>();
-                Assert.Equal(new[] { "/work/a/one.dws:False", "/work/b/two.dws:False", "/work/a/three.dws:True" },
-                    cache.RecentWorksheets.Select(w => w.FullPath + ":" + w.IsPinned));
+                recent.RefreshData();
+                Assert.Equal(new[] { c, a, b }, recent.RecentWorksheets.Select(w => w.FullPath));
+                Assert.True(recent.RecentWorksheets[0].IsPinned);
 
                 recent.QueryPinRecentCommand.Execute(recent.RecentWorksheets[0]);
                 Assert.DoesNotContain(recent.RecentWorksheets, w => w.IsPinned);

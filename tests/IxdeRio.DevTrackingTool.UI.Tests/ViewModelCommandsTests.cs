@@ -1,4 +1,5 @@
 using System;
+using System.Collections.ObjectModel;
 using IxdeRio.DevTrackingTool.UI.Models;
 using IxdeRio.DevTrackingTool.UI.ViewModels;
 using Xunit;
@@ -63,6 +64,12 @@ namespace IxdeRio.DevTrackingTool.UI.Tests
             expenses.SelectedExpense = report.Expenses[0];
             expenses.DeleteSelectedExpenseCommand.Execute(null);
             Assert.Equal(4m, report.TotalExpense);
+
+            // A day's report is not replaced while it exists; a new list of expenses is followed too.
+            Assert.False(expenses.CreateReportForCurrentDayCommand.CanExecute(null));
+            report.Expenses = new ObservableCollection<Expense>();
+            report.Expenses.Add(new Expense(report) { Amount = 3m });
+            Assert.Equal(3m, report.TotalExpense);
 
             expenses.ClearReportCommand.Execute(null);
             Assert.Null(viewModel.SelectedTrackingDay.ExpenseReport);

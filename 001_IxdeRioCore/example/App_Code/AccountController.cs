@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Security.Cryptography;
 using System.Web.Mvc;
-using IxdeRio.Core.Cryptography;
 using IxdeRio.Core.Mvc3.Helpers;
 using IxdeRio.Core.Mvc3.Interfaces;
 
@@ -18,17 +18,42 @@ namespace IxdeRio.Example.Controllers
     /// </summary>
     public class AccountController : Controller
     {
-        // The site's own users: user name, id and the MD5 of the password.
+        // The site's own users: user name, id and a random salt with the PBKDF2 hash of the password.
         static readonly Dictionary<string, SiteUser> users = new Dictionary<string, SiteUser>
         {
             { "demo", new SiteUser { UserId = "1", UserName = "demo" } },
             { "ann", new SiteUser { UserId = "2", UserName = "ann" } }
         };
-        static readonly Dictionary<string, string> passwordHashes = new Dictionary<string, string>
+        static readonly Dictionary<string, byte[]> passwordSalts = new Dictionary<string, byte[]>
         {
-            { "demo", Md5.EncryptMd5("demo-password") },
-            { "ann", Md5.EncryptMd5("ann-password") }
+            { "demo", NewSalt() },
+            { "ann", NewSalt() }
         };
+        static readonly Dictionary<string, byte[]> passwordHashes = new Dictionary<string, byte[]>
+        {
+            { "demo", HashPassword("demo-password", passwordSalts["demo"]) },
+            { "ann", HashPassword("ann-password", passwordSalts["ann"]) }
+        };
+
+        static byte[] NewSalt()
+        {
+            byte[] salt = new byte[16];
+            using (RandomNumberGenerator random = RandomNumberGenerator.Create()) random.GetBytes(salt);
+            return salt;
+        }
+
+        static byte[] HashPassword(string password, byte[] salt)
+        {
+            using (var pbkdf2 = new Rfc2898DeriveBytes(password, salt, 10000, HashAlgorithmName.SHA256)) return pbkdf2.GetBytes(32);
+        }
+
+        // Compares every byte, so that the time taken does not tell how much of a hash matched.
+        static bool HashesEqual(byte[] a, byte[] b)
+        {
+            int difference = a.Length ^ b.Length;
+            for (int i = 0; i < Math.Min(a.Length, b.Length); i++) difference |= a[i] ^ b[i];
+            return difference == 0;
+        }
 
         static AccountController()
         {
@@ -39,7 +64,7 @@ namespace IxdeRio.Example.Controllers
         {
             user = null;
             if (userName == null || password == null || !users.ContainsKey(userName)) return false;
-            if (passwordHashes[userName] != Md5.EncryptMd5(password)) return false;
+            if (!HashesEqual(passwordHashes[userName], HashPassword(password, passwordSalts[userName]))) return false;
             user = users[userName];
             return true;
         }

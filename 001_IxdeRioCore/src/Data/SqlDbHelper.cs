@@ -85,7 +85,16 @@ namespace IxdeRio.Core.Data
             // Without keepConnectionAlive the connection closes when the reader is closed.
             IDbCommand command = CreateCommand(query, commandType, parameters);
 
-            return command.ExecuteReader(keepConnectionAlive ? CommandBehavior.Default : CommandBehavior.CloseConnection);
+            try
+            {
+                return command.ExecuteReader(keepConnectionAlive ? CommandBehavior.Default : CommandBehavior.CloseConnection);
+            }
+            catch
+            {
+                command.Dispose();
+                if (!keepConnectionAlive) connection.Close();
+                throw;
+            }
         }
 
         private IDbCommand CreateCommand(string query, CommandType commandType, IDbDataParameter[] parameters)

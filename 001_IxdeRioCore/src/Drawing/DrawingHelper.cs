@@ -37,8 +37,11 @@ namespace IxdeRio.Core.Drawing
 			height = (int)graphics.MeasureString(text, font, new PointF(0.0F, 0.0F), StringFormat.GenericDefault).Height;
 			width += hOffset * 2;
 			height += vOffset * 2;
+			graphics.Dispose();
 
-			bitmap = new Bitmap(bitmap, new Size(width, height));
+			Bitmap measuringBitmap = bitmap;
+			bitmap = new Bitmap(measuringBitmap, new Size(Math.Max(width, 1), Math.Max(height, 1)));
+			measuringBitmap.Dispose();
 			graphics = Graphics.FromImage(bitmap);
 			graphics.Clear(Color.Transparent);
 			if (antiAlias)
@@ -46,9 +49,14 @@ namespace IxdeRio.Core.Drawing
 				graphics.SmoothingMode = SmoothingMode.AntiAlias;
 				graphics.TextRenderingHint = TextRenderingHint.AntiAlias;
 			}
-			graphics.DrawString(text, font, new SolidBrush(FromColorHexString(color)), hOffset, vOffset);
+			using (Brush brush = new SolidBrush(FromColorHexString(color)))
+			{
+				graphics.DrawString(text, font, brush, hOffset, vOffset);
+			}
 
 			graphics.Flush();
+			graphics.Dispose();
+			font.Dispose();
 
 			return bitmap;
 		}
@@ -68,9 +76,13 @@ namespace IxdeRio.Core.Drawing
 			graphics.Clear(Color.Transparent);
 			using (Brush settingsPaneSplitBrush = new LinearGradientBrush(new Point(0, 0), new Point(length, 0), DrawingHelper.FromColorHexString(startColor), DrawingHelper.FromColorHexString(endColor)))
 			{
-				graphics.DrawLine(new Pen(settingsPaneSplitBrush, lineWeight), new Point(0, 0), new Point(length, 0));
+				using (Pen pen = new Pen(settingsPaneSplitBrush, lineWeight))
+				{
+					graphics.DrawLine(pen, new Point(0, 0), new Point(length, 0));
+				}
 			}
 			graphics.Flush();
+			graphics.Dispose();
 
 			return bitmap;
 		}
@@ -90,9 +102,13 @@ namespace IxdeRio.Core.Drawing
 			graphics.Clear(Color.Transparent);
 			using (Brush settingsPaneSplitBrush = new LinearGradientBrush(new Point(0, 0), new Point(0, length), DrawingHelper.FromColorHexString(startColor), DrawingHelper.FromColorHexString(endColor)))
 			{
-				graphics.DrawLine(new Pen(settingsPaneSplitBrush, lineWeight), new Point(0, 0), new Point(0, length));
+				using (Pen pen = new Pen(settingsPaneSplitBrush, lineWeight))
+				{
+					graphics.DrawLine(pen, new Point(0, 0), new Point(0, length));
+				}
 			}
 			graphics.Flush();
+			graphics.Dispose();
 
 			return bitmap;
 		}

@@ -21,7 +21,7 @@ namespace IxdeRio.Core.Extensions
 		public static bool TryGetCustomAttribute<T>(this PropertyInfo propertyInfo, Type attributeType, out T attribute, bool inherit = false) where T : Attribute
 		{
 			attribute = null;
-			object[] attributes = propertyInfo.GetCustomAttributes(typeof(T), inherit);
+			object[] attributes = propertyInfo.GetCustomAttributes(attributeType, inherit);
 			if (attributes != null && attributes.Length > 0)
 			{
 				attribute = attributes[0] as T;

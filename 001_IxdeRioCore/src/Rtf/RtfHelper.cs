@@ -244,7 +244,7 @@ namespace IxdeRio.Core.Rtf
 				}
 			}
 
-			if (!RemoveViewkind(ref result))
+			if (result.IndexOf(@"\viewkind") != -1 && !RemoveViewkind(ref result))
 			{
 				plainText = rtfText;
 				return false;
@@ -440,23 +440,23 @@ namespace IxdeRio.Core.Rtf
 		private static bool RemoveUnderlineTags(ref string rtfText)
 		{
 			int startIndex = 0;
-			int underlineStartIndex = rtfText.IndexOf(@"\u ", startIndex);
+			int underlineStartIndex = rtfText.IndexOf(@"\ul ", startIndex);
 			while (underlineStartIndex != -1)
 			{
-				int underlineEndIndex = rtfText.IndexOf(@" \u0", underlineStartIndex);
+				int underlineEndIndex = rtfText.IndexOf(@" \ul0", underlineStartIndex);
 				if (underlineEndIndex != -1)
 				{
-					rtfText = rtfText.Remove(underlineStartIndex, @"\u ".Length);
-					underlineEndIndex -= @"\u ".Length;
-					rtfText = rtfText.Remove(underlineEndIndex, @" \u0".Length);
+					rtfText = rtfText.Remove(underlineStartIndex, @"\ul ".Length);
+					underlineEndIndex -= @"\ul ".Length;
+					rtfText = rtfText.Remove(underlineEndIndex, @" \ul0".Length);
 					startIndex = underlineEndIndex;
 				}
 				else
 				{
-					startIndex = underlineStartIndex + @"\u ".Length;
+					startIndex = underlineStartIndex + @"\ul ".Length;
 				}
 
-				underlineStartIndex = rtfText.IndexOf(@"\u ", startIndex);
+				underlineStartIndex = rtfText.IndexOf(@"\ul ", startIndex);
 			}
 
 			return true;

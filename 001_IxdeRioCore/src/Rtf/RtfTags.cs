@@ -20,7 +20,7 @@ namespace IxdeRio.Core.Rtf
         public const string Italic = @"\i ";
         public const string ItalicClose = @" \i0";
 
-        public const string Underline = @"\u ";
-        public const string UnderlineClose = @" \u0";
+        public const string Underline = @"\ul ";
+        public const string UnderlineClose = @" \ul0";
     }
 }

@@ -19,7 +19,7 @@ namespace IxdeRio.Core.Unity
         {
             container.RegisterType<TInterface, TRuntime>(RUNTIME_MAPPING);
 
-            if (!container.IsRegistered<TDesign>())
+            if (!container.IsRegistered<TInterface>(DESIGN_MAPPING))
             {
                 container.RegisterType<TInterface, TDesign>(DESIGN_MAPPING);
             }

@@ -165,7 +165,7 @@ namespace IxdeRio.Core.Xml
 					{
 						entityElement.ReplaceAttributes(attributes.ToArray());
 					}
-					entityElement.Value = xmlFile.Value;
+					entityElement.Add(xmlFile.Nodes());
 				}
 			}
 			return entityElement;
@@ -196,7 +196,7 @@ namespace IxdeRio.Core.Xml
 
 			foreach (XAttribute attribute in element1Attributes)
 			{
-				if (element2Attributes.Find(a => a.Name.LocalName.Equals(attribute.Name.LocalName) && !a.Value.Equals(attribute.Value)) != null)
+				if (element2Attributes.Find(a => a.Name.LocalName.Equals(attribute.Name.LocalName) && a.Value.Equals(attribute.Value)) == null)
 				{
 					areEqual = false;
 					break;
@@ -205,7 +205,7 @@ namespace IxdeRio.Core.Xml
 
 			if (areEqual)
 			{
-				areEqual = value1.Equals(value2);
+				areEqual = element1Attributes.Count == element2Attributes.Count && value1.Equals(value2);
 			}
 
 			return areEqual;

@@ -88,6 +88,7 @@ namespace IxdeRio.DevTrackingTool.UI.Behaviors
                     if (args.NewValue != null &&
                         cellEditEndingCommand != null)
                     {
+                        dataGrid.CellEditEnding -= ExecuteCellEditEndingCommand;
                         dataGrid.CellEditEnding += ExecuteCellEditEndingCommand;
                     }
                 }
@@ -145,6 +146,7 @@ namespace IxdeRio.DevTrackingTool.UI.Behaviors
                         if ((bool)args.NewValue == true)
                         {
                             dataGrid.PreviewKeyDown += OnPreviewKeyDown;
+                            dataGrid.CellEditEnding -= ExecuteCellEditEndingCommand;
                             dataGrid.CellEditEnding += ExecuteCellEditEndingCommand;
                         }
                     }
@@ -254,7 +256,8 @@ namespace IxdeRio.DevTrackingTool.UI.Behaviors
                 textBox.Text = textBox.Text.Replace("\b", string.Empty);
             }
 
-            if (e.EditingElement != null &&
+            if (e.EditAction == DataGridEditAction.Commit &&
+                e.EditingElement != null &&
                 e.EditingElement.BindingGroup != null &&
                 e.EditingElement.BindingGroup.BindingExpressions != null)
             {

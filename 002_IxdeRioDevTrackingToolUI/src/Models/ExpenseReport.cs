@@ -48,7 +48,11 @@ namespace IxdeRio.DevTrackingTool.UI.Models
             }
             set
             {
+                if (expenses != null)
+                    expenses.CollectionChanged -= OnExpensesCollectionChanged;
                 expenses = value;
+                Expenses.CollectionChanged += OnExpensesCollectionChanged;
+                UpdateTotalExpense();
                 OnPropertyChanged(ExpensesPropertyName);
                 OnWorksheetItemChanged();
             }

@@ -102,7 +102,13 @@ namespace IxdeRio.DevTrackingTool.UI.Models
         public WorksheetSettings WorksheetSettings
         {
             get { return worksheetSettings; }
-            set { worksheetSettings = value; OnPropertyChanged(WorksheetSettingsPropertyName); }
+            set
+            {
+                worksheetSettings = value;
+                if (value != null)
+                    value.SetOwner(this);
+                OnPropertyChanged(WorksheetSettingsPropertyName);
+            }
         }
 
         [XmlArray(ElementName = "TrackingDays")]

@@ -112,6 +112,9 @@ namespace IxdeRio.DevTrackingTool.UI.ViewModels
         private void LoadRecentWorksheets()
         {
             DevTrackingToolCache cache = AppCacheHelper.ReadCache<DevTrackingToolCache>();
+            if (cache.RecentWorksheets != null && cache.PinnedWorksheets != null)
+                foreach (RecentWorksheet worksheet in cache.RecentWorksheets)
+                    worksheet.IsPinned = cache.PinnedWorksheets.Any(w => w.FullPath == worksheet.FullPath);
             RecentWorksheets = cache.RecentWorksheets == null ? null :
                 new ObservableCollection<RecentWorksheet>(cache.RecentWorksheets.OrderByDescending(w => w.IsPinned));
         }
@@ -130,9 +133,10 @@ namespace IxdeRio.DevTrackingTool.UI.ViewModels
         /// <param name="recentWorksheet">recent worksheet object instance.</param>
         private void QueryPinRecent(RecentWorksheet recentWorksheet)
         {
-            AppCacheHelper.DeleteEntry<RecentWorksheet, DevTrackingToolCache>(DevTrackingToolCache.RecentWorksheetsPropertyName, recentWorksheet);
-            recentWorksheet.IsPinned = !recentWorksheet.IsPinned;
-            AppCacheHelper.AddEntry<RecentWorksheet, DevTrackingToolCache>(DevTrackingToolCache.RecentWorksheetsPropertyName, recentWorksheet);
+            if (recentWorksheet.IsPinned)
+                AppCacheHelper.DeleteEntry<RecentWorksheet, DevTrackingToolCache>(DevTrackingToolCache.PinnedWorksheetsPropertyName, recentWorksheet);
+            else
+                AppCacheHelper.AddEntry<RecentWorksheet, DevTrackingToolCache>(DevTrackingToolCache.PinnedWorksheetsPropertyName, recentWorksheet);
             RefreshData();
         }
         /// <summary>

@@ -149,7 +149,7 @@ namespace IxdeRio.DevTrackingTool.UI.ViewModels
         private bool CanCreateReportForCurrentDay()
         {
             var isSelectedTrackingDayNotNull = (OwnerWorksheetViewModel.SelectedTrackingDay != null);
-            return isSelectedTrackingDayNotNull;
+            return isSelectedTrackingDayNotNull && OwnerWorksheetViewModel.SelectedTrackingDay.ExpenseReport == null;
         }
 
         private void AddExpense()

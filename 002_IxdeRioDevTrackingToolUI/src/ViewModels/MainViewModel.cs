@@ -279,6 +279,14 @@ namespace IxdeRio.DevTrackingTool.UI.ViewModels
             }
             else
             {
+                // If there is another worksheet open then close it, asking to save it first.
+                if (!IsWorksheetAlreadyOpen(recentWorksheet.FullPath) && CanCloseWorksheet())
+                {
+                    CancelEventArgs cancelEvent = new CancelEventArgs();
+                    CloseWorksheet(cancelEvent);
+                    if (cancelEvent.Cancel)
+                        return;
+                }
                 OpenDesiredFile(recentWorksheet.FullPath);
             }
         }
@@ -388,6 +396,9 @@ namespace IxdeRio.DevTrackingTool.UI.ViewModels
                 {
                     case MessageBoxResult.Yes:
                         SaveActiveWorksheet();
+                        // Saving was cancelled (no file chosen): keep the worksheet open.
+                        if (this.WorksheetViewModel.Worksheet.IsDirty)
+                            goto case MessageBoxResult.Cancel;
                         break;
                     case MessageBoxResult.No:
                         break;
@@ -456,6 +467,7 @@ namespace IxdeRio.DevTrackingTool.UI.ViewModels
                     if (worksheet == null)
                     {
                         ModalDialog.ShowMessage("Dev Tracking Tool", "Unable to open the specified file.", MessageBoxButton.OK, MessageBoxImage.Error);
+                        this.WorksheetViewModel = null;
                     }
                     else
                     {
@@ -482,7 +494,8 @@ namespace IxdeRio.DevTrackingTool.UI.ViewModels
                         // Refresh data in backstage recent tab.
                         this.BackstageRecentTabViewModel.RefreshData();
                     }
-                    this.WorksheetViewModel.ActivateWorksheetChangeNotification();
+                    if (this.WorksheetViewModel != null)
+                        this.WorksheetViewModel.ActivateWorksheetChangeNotification();
                 }
             }
         }
@@ -500,6 +513,9 @@ namespace IxdeRio.DevTrackingTool.UI.ViewModels
             if (CanCloseWorksheet(e))
             {
                 CloseWorksheet(e);
+                // The backstage Exit quits once the worksheet is closed.
+                if (e == null && this.WorksheetViewModel == null)
+                    Application.Current.Shutdown();
             }
             else
             {

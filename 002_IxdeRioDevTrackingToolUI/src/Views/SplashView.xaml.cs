@@ -41,6 +41,7 @@ namespace IxdeRio.DevTrackingTool.UI.Views
             splashThread.Start();
 
             shown.WaitOne();
+            shown.Dispose();
             return viewModel;
         }
     }

@@ -229,7 +229,8 @@ public class ModalDialog : Window
         MessageBoxButton buttons = MessageBoxButton.OK,
         MessageBoxImage image = MessageBoxImage.None)
     {
-        result = MessageBoxResult.OK;
+        // Closed without a button: the offered answer that confirms nothing.
+        result = buttons == MessageBoxButton.OK ? MessageBoxResult.OK : buttons == MessageBoxButton.YesNo ? MessageBoxResult.No : MessageBoxResult.Cancel;
 
         ModalDialog dialog = new ModalDialog(buttons, image) { Caption = caption, Message = message };
         dialog.ShowDialog();

@@ -98,7 +98,7 @@ namespace IxdeRio.Core.Data.ADO
 
             IDbCommand command = connection.CreateCommand();
             command.CommandText = insertCommand;
-            command.CommandType = CommandType.Text;
+            command.CommandType = insertCommand.Trim().Contains(" ") ? CommandType.Text : CommandType.StoredProcedure;
             command.Parameters.Clear();
 
             foreach (DbParameterInfo parameter in parameters)

@@ -88,7 +88,7 @@ namespace IxdeRio.Core.Data.Abstraction
             {
                 var column = propertyBindings[key];
 
-                column.DataType = key.LeafProperty.PropertyType;
+                column.DataType = Nullable.GetUnderlyingType(key.LeafProperty.PropertyType) ?? key.LeafProperty.PropertyType;
                 result.Columns.Add(column);
             }
 
@@ -366,9 +366,9 @@ namespace IxdeRio.Core.Data.Abstraction
                 {
                     var propertyIsSameDbEntity = true;
 
-                    if (property.PropertyType.IsDbEntity())
+                    if (p.PropertyType.IsDbEntity())
                     {
-                        var propertyTableName = property.PropertyType.GetTableNameFromDbEntity();
+                        var propertyTableName = p.PropertyType.GetTableNameFromDbEntity();
 
                         if (!propertyTableName.Equals(tableName))
                         {

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
@@ -33,7 +34,7 @@ namespace IxdeRio.Core.Data.Extensions
 
                     DataColumn targetColumn = propertyBindings[propPath];
 
-                    row[targetColumn] = propValue;
+                    row[targetColumn] = propValue ?? DBNull.Value;
                 }
             }
 

@@ -31,6 +31,10 @@ namespace IxdeRio.Core.Data.Extensions
             if (type == typeof(Int32)) return DbType.Int32;
             if (type == typeof(Int64)) return DbType.Int64;
             if (type == typeof(Boolean)) return DbType.Boolean;
+            if (type == typeof(Byte)) return DbType.Byte;
+            if (type == typeof(Decimal)) return DbType.Decimal;
+            if (type == typeof(Double)) return DbType.Double;
+            if (type == typeof(Guid)) return DbType.Guid;
             if (type == typeof(Byte[])) return DbType.Binary;
             if (type == typeof(String)) return DbType.String;
 

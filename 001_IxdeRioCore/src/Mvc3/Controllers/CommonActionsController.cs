@@ -14,6 +14,7 @@ namespace IxdeRio.Core.Mvc3.Controllers
 
             Bitmap bmp = DrawingHelper.GetBitmapForText(textToRender, fontSize, color, antiAlias, fontFileVirtualPath, hOffset, vOffset);
 
+            using (bmp)
             using (MemoryStream memoryStream = new MemoryStream())
             {
                 bmp.Save(memoryStream, ImageFormat.Png);
@@ -49,6 +50,9 @@ namespace IxdeRio.Core.Mvc3.Controllers
                     break;
             }
 
+            if (bmp == null) return null;
+
+            using (bmp)
             using (MemoryStream memoryStream = new MemoryStream())
             {
                 bmp.Save(memoryStream, ImageFormat.Png);

@@ -13,7 +13,7 @@ namespace IxdeRio.Core.Mvc3.Entities
 
         public bool IsInRole(string role)
         {
-            return true;
+            return false;
         }
     }
 }

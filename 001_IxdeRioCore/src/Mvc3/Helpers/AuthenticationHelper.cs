@@ -76,6 +76,7 @@ namespace IxdeRio.Core.Mvc3.Helpers
 
         public static void LogOut()
         {
+            UserId = null;
             UserName = null;
         }
     }

@@ -15,6 +15,10 @@ namespace IxdeRio.DevTrackingTool.UI.Models.Cache
         /// Gets the property name of <b>RecentWorksheets</b>
         /// </summary>
         public const string RecentWorksheetsPropertyName = "RecentWorksheets";
+        /// <summary>
+        /// Gets the property name of <b>PinnedWorksheets</b>
+        /// </summary>
+        public const string PinnedWorksheetsPropertyName = "PinnedWorksheets";
         #endregion
 
         /// <summary>
@@ -32,5 +36,12 @@ namespace IxdeRio.DevTrackingTool.UI.Models.Cache
             get { return recentWorksheets; }
             set { recentWorksheets = value; }
         }
+
+        /// <summary>
+        /// Gets and sets the recent worksheets pinned at the top of the list.
+        /// </summary>
+        [XmlArray(ElementName = "PinnedWorksheets", IsNullable = true)]
+        [XmlArrayItem(ElementName = "RecentWorksheet", IsNullable = false, Type = typeof(RecentWorksheet))]
+        public ObservableCollection<RecentWorksheet> PinnedWorksheets { get; set; }
 	}
 }

@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.Xml.Serialization;
 
 namespace IxdeRio.DevTrackingTool.UI.Models.Cache
@@ -23,11 +22,9 @@ namespace IxdeRio.DevTrackingTool.UI.Models.Cache
         public string FullPath { get; set; }
 
         /// <summary>
-        /// Gets or sets whether the worksheet is pinned; left out of the cache while false,
-        /// so that an entry for the same path matches it either way.
+        /// Gets or sets whether the worksheet is pinned, that is, in the cache's pinned worksheets.
         /// </summary>
-        [XmlAttribute]
-        [DefaultValue(false)]
+        [XmlIgnore]
         public bool IsPinned { get; set; }
     }
 }

@@ -74,9 +74,9 @@ namespace IxdeRio.Core.Drawing
 			Bitmap bitmap = new Bitmap(length, lineWeight);
 			Graphics graphics = Graphics.FromImage(bitmap);
 			graphics.Clear(Color.Transparent);
-			using (Brush settingsPaneSplitBrush = new LinearGradientBrush(new Point(0, 0), new Point(length, 0), DrawingHelper.FromColorHexString(startColor), DrawingHelper.FromColorHexString(endColor)))
+			using (Brush gradientBrush = new LinearGradientBrush(new Point(0, 0), new Point(length, 0), DrawingHelper.FromColorHexString(startColor), DrawingHelper.FromColorHexString(endColor)))
 			{
-				using (Pen pen = new Pen(settingsPaneSplitBrush, lineWeight))
+				using (Pen pen = new Pen(gradientBrush, lineWeight))
 				{
 					graphics.DrawLine(pen, new Point(0, 0), new Point(length, 0));
 				}
@@ -100,9 +100,9 @@ namespace IxdeRio.Core.Drawing
 			Bitmap bitmap = new Bitmap(lineWeight, length);
 			Graphics graphics = Graphics.FromImage(bitmap);
 			graphics.Clear(Color.Transparent);
-			using (Brush settingsPaneSplitBrush = new LinearGradientBrush(new Point(0, 0), new Point(0, length), DrawingHelper.FromColorHexString(startColor), DrawingHelper.FromColorHexString(endColor)))
+			using (Brush gradientBrush = new LinearGradientBrush(new Point(0, 0), new Point(0, length), DrawingHelper.FromColorHexString(startColor), DrawingHelper.FromColorHexString(endColor)))
 			{
-				using (Pen pen = new Pen(settingsPaneSplitBrush, lineWeight))
+				using (Pen pen = new Pen(gradientBrush, lineWeight))
 				{
 					graphics.DrawLine(pen, new Point(0, 0), new Point(0, length));
 				}

@@ -43,20 +43,20 @@ namespace IxdeRio.DevTrackingTool.UI.Behaviors
                 //Detach the handler for closing
                 if (args.OldValue != null && command != null)
                 {
-                    window.Closing -= EventHandler;
+                    window.Closing -= OnWindowClosing;
                 }
 
                 //Hook up the Closing handler for the window after the event handler is detached
                 if (args.NewValue != null && command != null)
                 {
-                    window.Closing += EventHandler;
+                    window.Closing += OnWindowClosing;
                 }
             }
         }
 
         #endregion
 
-        public static void EventHandler(object sender, System.ComponentModel.CancelEventArgs e)
+        public static void OnWindowClosing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             DependencyObject dependencyObject = sender as DependencyObject;
 

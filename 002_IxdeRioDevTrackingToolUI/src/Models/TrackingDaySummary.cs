@@ -93,7 +93,7 @@ namespace IxdeRio.DevTrackingTool.UI.Models
         /// as a count of ticks.
         /// </summary>
         [XmlElement(ElementName="Overtime")]
-        public long OverimeTicks
+        public long OvertimeTicks
         {
             get { return Overtime.Ticks; }
             set { Overtime = new TimeSpan(value); }

@@ -156,9 +156,7 @@ namespace IxdeRio.DevTrackingTool.UI.Behaviors
 
         public static void ExecuteCellEditEndingCommand(object sender, DataGridCellEditEndingEventArgs e)
         {
-            DataGridCellEditEndingEventArgs args = e as DataGridCellEditEndingEventArgs;
-
-            FixCellBackspaceCharAndUpdateSource(args);
+            FixCellBackspaceCharAndUpdateSource(e);
             
             DependencyObject obj = sender as DependencyObject;
 
@@ -174,10 +172,7 @@ namespace IxdeRio.DevTrackingTool.UI.Behaviors
 
                 if (command != null)
                 {
-                    bool canExecute = true;
-                    canExecute = command.CanExecute(null);
-
-                    if (canExecute == true)
+                    if (command.CanExecute(null))
                     {
                         command.Execute(e);
                     }
@@ -201,10 +196,7 @@ namespace IxdeRio.DevTrackingTool.UI.Behaviors
 
                 if (command != null)
                 {
-                    bool canExecute = true;
-                    canExecute = command.CanExecute(null);
-
-                    if (canExecute == true)
+                    if (command.CanExecute(null))
                     {
                         command.Execute(e);
                     }

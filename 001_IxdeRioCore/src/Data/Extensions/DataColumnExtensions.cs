@@ -1,5 +1,4 @@
 using System.Data;
-using IxdeRio.Core.Data.Extensions;
 
 namespace IxdeRio.Core.Data.Extensions
 {

@@ -18,9 +18,7 @@ namespace IxdeRio.Core.Data.Extensions
 
                 foreach (var prop in propPath.Path.Take(propPath.Path.Count - 1))
                 {
-                    var tempEntity = prop.GetValue(matchedEntity, null);
-
-                    matchedEntity = tempEntity;
+                    matchedEntity = prop.GetValue(matchedEntity, null);
 
                     if (matchedEntity == null)
                     {

@@ -274,7 +274,7 @@ namespace IxdeRio.Core.Data.Abstraction
 
             // Try get both bing attributes for current property.
             var isField = property.TryGetCustomAttribute(typeof(DbEntityField), out nestedField);
-            var isFlatContainerField = !property.TryGetCustomAttribute(typeof(DbEntityFieldsContainer), out flatContainer);
+            var isFlatContainerField = property.TryGetCustomAttribute(typeof(DbEntityFieldsContainer), out flatContainer);
 
             if (isField)
             {
@@ -293,7 +293,7 @@ namespace IxdeRio.Core.Data.Abstraction
                 }
             }
 
-            if (!isFlatContainerField)
+            if (isFlatContainerField)
             {
                 var type = property.PropertyType;
                 var properties = type.GetProperties(BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Public);
@@ -331,7 +331,7 @@ namespace IxdeRio.Core.Data.Abstraction
             DbEntityField nestedField;
             DbEntityFieldsContainer flatContainer;
             var isField = property.TryGetCustomAttribute(typeof(DbEntityField), out nestedField);
-            var isFlatContainerField = !property.TryGetCustomAttribute(typeof(DbEntityFieldsContainer), out flatContainer);
+            var isFlatContainerField = property.TryGetCustomAttribute(typeof(DbEntityFieldsContainer), out flatContainer);
 
             if (isField)
             {
@@ -347,7 +347,7 @@ namespace IxdeRio.Core.Data.Abstraction
                 dict.Add(path, column);
             }
 
-            if (!isFlatContainerField)
+            if (isFlatContainerField)
             {
                 var type = property.PropertyType;
                 var properties = type.GetProperties(BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Public);
